@@ -1,0 +1,14 @@
+using System.Runtime.InteropServices;
+
+namespace Microsoft.Office.Interop.Excel
+{
+   /// <summary>
+   /// The coclass interface that Workbooks.Add returns; it shares _Workbook's Guid and adds no members.
+   /// </summary>
+   [Guid("000208DA-0000-0000-C000-000000000046")]
+   [ComImport]
+   [TypeIdentifier]
+   public interface Workbook : _Workbook
+   {
+   }
+}
