@@ -28,77 +28,41 @@ namespace 便携固件升级工具
             this.col_value = new System.Windows.Forms.ColumnHeader();
             this.timer_read = new System.Windows.Forms.Timer(this.components);
             this.SuspendLayout();
-            // 
-            // cmb_port
-            // 
             this.cmb_port.Location = new System.Drawing.Point(12, 12);
             this.cmb_port.Size = new System.Drawing.Size(160, 23);
-            // 
-            // btn_open
-            // 
             this.btn_open.Location = new System.Drawing.Point(180, 11);
             this.btn_open.Size = new System.Drawing.Size(90, 25);
             this.btn_open.Text = "打开端口";
             this.btn_open.Click += new System.EventHandler(this.btn_open_Click);
-            // 
-            // cmb_cmd
-            // 
             this.cmb_cmd.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.cmb_cmd.Location = new System.Drawing.Point(12, 44);
             this.cmb_cmd.Size = new System.Drawing.Size(220, 23);
-            // 
-            // txt_payload
-            // 
             this.txt_payload.Location = new System.Drawing.Point(240, 44);
             this.txt_payload.Size = new System.Drawing.Size(170, 23);
-            // 
-            // btn_send
-            // 
             this.btn_send.Location = new System.Drawing.Point(418, 43);
             this.btn_send.Size = new System.Drawing.Size(90, 25);
             this.btn_send.Text = "发送命令";
             this.btn_send.Click += new System.EventHandler(this.btn_send_Click);
-            // 
-            // btn_upgrade
-            // 
             this.btn_upgrade.Location = new System.Drawing.Point(320, 11);
             this.btn_upgrade.Size = new System.Drawing.Size(90, 25);
             this.btn_upgrade.Text = "升级固件";
             this.btn_upgrade.Click += new System.EventHandler(this.btn_upgrade_Click);
-            // 
-            // btn_export
-            // 
             this.btn_export.Location = new System.Drawing.Point(418, 11);
             this.btn_export.Size = new System.Drawing.Size(90, 25);
             this.btn_export.Text = "导出Excel";
             this.btn_export.Click += new System.EventHandler(this.btn_export_Click);
-            // 
-            // list_value
-            // 
             this.list_value.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right)));
             this.list_value.Columns.AddRange(new System.Windows.Forms.ColumnHeader[] { this.col_cmd, this.col_value });
             this.list_value.FullRowSelect = true;
             this.list_value.Location = new System.Drawing.Point(12, 76);
             this.list_value.Size = new System.Drawing.Size(496, 480);
             this.list_value.View = System.Windows.Forms.View.Details;
-            // 
-            // col_cmd
-            // 
             this.col_cmd.Text = "命令";
             this.col_cmd.Width = 220;
-            // 
-            // col_value
-            // 
             this.col_value.Text = "数值";
             this.col_value.Width = 250;
-            // 
-            // timer_read
-            // 
             this.timer_read.Interval = 50;
             this.timer_read.Tick += new System.EventHandler(this.timer_read_Tick);
-            // 
-            // main_form
-            // 
             this.ClientSize = new System.Drawing.Size(520, 568);
             this.Controls.Add(this.cmb_port);
             this.Controls.Add(this.btn_open);

@@ -8,6 +8,7 @@ using System.IO.Ports;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
+using static 便携固件升级工具.dev_cmd_type;
 
 namespace 便携固件升级工具
 {
@@ -32,7 +33,7 @@ namespace 便携固件升级工具
             {
                 cmb_cmd.Items.Add(type);
                 // cdc_instance 通知的命令各占一行：读取指令（各段低半区）和传输结果
-                if (((byte)type & 0x10) == 0 || type == dev_cmd_type.OTA_CMD_REFRESH_OP_RESULT)
+                if (((byte)type & 0x10) == 0 || type == OTA_CMD_REFRESH_OP_RESULT)
                 {
                     list_value.Items.Add(type.ToString(), type.ToString(), -1).SubItems.Add("");
                 }
@@ -45,12 +46,12 @@ namespace 便携固件升级工具
         private void refresh(dev_cmd_type type)
         {
             // 四种历史记录共用一个缓冲，只有最后请求的那种显示
-            if (type >= dev_cmd_type.HIS_CMD_GET_ALARM_ITEM && type <= dev_cmd_type.HIS_CMD_GET_RUN_ITEM && type != his_kind)
+            if (type >= HIS_CMD_GET_ALARM_ITEM && type <= HIS_CMD_GET_RUN_ITEM && type != his_kind)
             {
                 return;
             }
             list_value.Items[type.ToString()].SubItems[1].Text = show(value_of(type));
-            if (type == dev_cmd_type.OTA_CMD_REFRESH_OP_RESULT && image != null)
+            if (type == OTA_CMD_REFRESH_OP_RESULT && image != null)
             {
                 upgrade_next();
             }
@@ -60,28 +61,28 @@ namespace 便携固件升级工具
         {
             switch (type)
             {
-                case dev_cmd_type.OTA_CMD_GET_BOOT_VER: return cdc.boot_ver;
-                case dev_cmd_type.OTA_CMD_GET_OTA_INFO: return cdc.ota_info;
-                case dev_cmd_type.OTA_CMD_GET_APP_INFO: return cdc.app_info;
-                case dev_cmd_type.OTA_CMD_GET_FONT_INFO: return cdc.font_info;
-                case dev_cmd_type.OTA_CMD_GET_RES_INFO: return cdc.res_info;
-                case dev_cmd_type.OTA_CMD_GET_VERIFY_RESULT: return cdc.verify;
-                case dev_cmd_type.OTA_CMD_GET_VBATT: return cdc.vbat;
-                case dev_cmd_type.OTA_CMD_GET_ENCRYPT_KEY: return cdc.encrypt_key;
-                case dev_cmd_type.OTA_CMD_GET_OTA_RESULT: return cdc.ota_result;
-                case dev_cmd_type.OTA_CMD_REFRESH_OP_RESULT: return cdc.op_result;
-                case dev_cmd_type.DEV_CMD_GET_INFO: return cdc.dev_info;
-                case dev_cmd_type.DEV_CMD_GET_DEV_STATE: return cdc.dev_state;
-                case dev_cmd_type.DEV_CMD_GET_SEN_STATE: return cdc.sen_state;
-                case dev_cmd_type.DEV_CMD_GET_ALARM_STATE: return cdc.alarm_state;
-                case dev_cmd_type.DEV_CMD_GET_CFG_ALL: return cdc.dev_cfg;
-                case dev_cmd_type.DEV_CMD_GET_SNAP: return cdc.snap_raw;
-                case dev_cmd_type.SEN_CMD_GET_CFG_ALL: return cdc.sen_cfg;
-                case dev_cmd_type.HIS_CMD_GET_ITEM_CNT: return cdc.his_cnt;
-                case dev_cmd_type.FIL_CMD_GET_DISK_INFO: return cdc.disk_info;
-                case dev_cmd_type.FIL_CMD_GET_LIST: return cdc.file_list;
-                case dev_cmd_type.FIL_CMD_GET_FILE_INFO: return cdc.file_info;
-                case dev_cmd_type.FIL_CMD_GET_FILE_DATA: return cdc.file_data;
+                case OTA_CMD_GET_BOOT_VER: return cdc.boot_ver;
+                case OTA_CMD_GET_OTA_INFO: return cdc.ota_info;
+                case OTA_CMD_GET_APP_INFO: return cdc.app_info;
+                case OTA_CMD_GET_FONT_INFO: return cdc.font_info;
+                case OTA_CMD_GET_RES_INFO: return cdc.res_info;
+                case OTA_CMD_GET_VERIFY_RESULT: return cdc.verify;
+                case OTA_CMD_GET_VBATT: return cdc.vbat;
+                case OTA_CMD_GET_ENCRYPT_KEY: return cdc.encrypt_key;
+                case OTA_CMD_GET_OTA_RESULT: return cdc.ota_result;
+                case OTA_CMD_REFRESH_OP_RESULT: return cdc.op_result;
+                case DEV_CMD_GET_INFO: return cdc.dev_info;
+                case DEV_CMD_GET_DEV_STATE: return cdc.dev_state;
+                case DEV_CMD_GET_SEN_STATE: return cdc.sen_state;
+                case DEV_CMD_GET_ALARM_STATE: return cdc.alarm_state;
+                case DEV_CMD_GET_CFG_ALL: return cdc.dev_cfg;
+                case DEV_CMD_GET_SNAP: return cdc.snap_raw;
+                case SEN_CMD_GET_CFG_ALL: return cdc.sen_cfg;
+                case HIS_CMD_GET_ITEM_CNT: return cdc.his_cnt;
+                case FIL_CMD_GET_DISK_INFO: return cdc.disk_info;
+                case FIL_CMD_GET_LIST: return cdc.file_list;
+                case FIL_CMD_GET_FILE_INFO: return cdc.file_info;
+                case FIL_CMD_GET_FILE_DATA: return cdc.file_data;
                 default: return cdc.his_item;    // 四种历史记录
             }
         }
@@ -139,7 +140,7 @@ namespace 便携固件升级工具
                 message("端口未打开");
                 return false;
             }
-            if (cmd >= dev_cmd_type.HIS_CMD_GET_ALARM_ITEM && cmd <= dev_cmd_type.HIS_CMD_GET_RUN_ITEM)
+            if (cmd >= HIS_CMD_GET_ALARM_ITEM && cmd <= HIS_CMD_GET_RUN_ITEM)
             {
                 his_kind = cmd;
             }
@@ -181,31 +182,31 @@ namespace 便携固件升级工具
             uint[] numbers = Enumerable.Range(0, data.Length / 4).Select(i => BitConverter.ToUInt32(data, i * 4)).ToArray();
             switch (cmd)
             {
-                case dev_cmd_type.OTA_CMD_GET_BOOT_VER: cdc.boot_ver = text; break;
-                case dev_cmd_type.OTA_CMD_GET_OTA_INFO: cdc.ota_info = text; break;
-                case dev_cmd_type.OTA_CMD_GET_APP_INFO: cdc.app_info = text; break;
-                case dev_cmd_type.OTA_CMD_GET_FONT_INFO: cdc.font_info = text; break;
-                case dev_cmd_type.OTA_CMD_GET_RES_INFO: cdc.res_info = text; break;
-                case dev_cmd_type.OTA_CMD_GET_VBATT: cdc.vbat = text; break;
-                case dev_cmd_type.OTA_CMD_GET_ENCRYPT_KEY: cdc.encrypt_key = text; break;
-                case dev_cmd_type.DEV_CMD_GET_DEV_STATE: cdc.dev_state = text; break;
-                case dev_cmd_type.DEV_CMD_GET_SEN_STATE: cdc.sen_state = text; break;
-                case dev_cmd_type.DEV_CMD_GET_ALARM_STATE: cdc.alarm_state = text; break;
-                case dev_cmd_type.OTA_CMD_GET_VERIFY_RESULT: cdc.verify = flag; break;
-                case dev_cmd_type.OTA_CMD_GET_OTA_RESULT: cdc.ota_result = flag; break;
-                case dev_cmd_type.DEV_CMD_GET_INFO: cdc.dev_info = data; break;
-                case dev_cmd_type.DEV_CMD_GET_CFG_ALL: cdc.dev_cfg = data; break;
-                case dev_cmd_type.SEN_CMD_GET_CFG_ALL: cdc.sen_cfg = data; break;
-                case dev_cmd_type.DEV_CMD_GET_SNAP: cdc.snap_raw = data; break;
-                case dev_cmd_type.HIS_CMD_GET_ALARM_ITEM:
-                case dev_cmd_type.HIS_CMD_GET_ERROR_ITEM:
-                case dev_cmd_type.HIS_CMD_GET_CAL_ITEM:
-                case dev_cmd_type.HIS_CMD_GET_RUN_ITEM: cdc.his_item = data; break;
-                case dev_cmd_type.FIL_CMD_GET_FILE_DATA: cdc.file_data = data; break;
-                case dev_cmd_type.HIS_CMD_GET_ITEM_CNT: cdc.his_cnt = numbers; break;
-                case dev_cmd_type.FIL_CMD_GET_DISK_INFO: cdc.disk_info = numbers; break;
-                case dev_cmd_type.FIL_CMD_GET_LIST: cdc.file_list = text.Split('\0'); break;
-                case dev_cmd_type.FIL_CMD_GET_FILE_INFO: cdc.file_info = text.Split('\0'); break;
+                case OTA_CMD_GET_BOOT_VER: cdc.boot_ver = text; break;
+                case OTA_CMD_GET_OTA_INFO: cdc.ota_info = text; break;
+                case OTA_CMD_GET_APP_INFO: cdc.app_info = text; break;
+                case OTA_CMD_GET_FONT_INFO: cdc.font_info = text; break;
+                case OTA_CMD_GET_RES_INFO: cdc.res_info = text; break;
+                case OTA_CMD_GET_VBATT: cdc.vbat = text; break;
+                case OTA_CMD_GET_ENCRYPT_KEY: cdc.encrypt_key = text; break;
+                case DEV_CMD_GET_DEV_STATE: cdc.dev_state = text; break;
+                case DEV_CMD_GET_SEN_STATE: cdc.sen_state = text; break;
+                case DEV_CMD_GET_ALARM_STATE: cdc.alarm_state = text; break;
+                case OTA_CMD_GET_VERIFY_RESULT: cdc.verify = flag; break;
+                case OTA_CMD_GET_OTA_RESULT: cdc.ota_result = flag; break;
+                case DEV_CMD_GET_INFO: cdc.dev_info = data; break;
+                case DEV_CMD_GET_CFG_ALL: cdc.dev_cfg = data; break;
+                case SEN_CMD_GET_CFG_ALL: cdc.sen_cfg = data; break;
+                case DEV_CMD_GET_SNAP: cdc.snap_raw = data; break;
+                case HIS_CMD_GET_ALARM_ITEM:
+                case HIS_CMD_GET_ERROR_ITEM:
+                case HIS_CMD_GET_CAL_ITEM:
+                case HIS_CMD_GET_RUN_ITEM: cdc.his_item = data; break;
+                case FIL_CMD_GET_FILE_DATA: cdc.file_data = data; break;
+                case HIS_CMD_GET_ITEM_CNT: cdc.his_cnt = numbers; break;
+                case FIL_CMD_GET_DISK_INFO: cdc.disk_info = numbers; break;
+                case FIL_CMD_GET_LIST: cdc.file_list = text.Split('\0'); break;
+                case FIL_CMD_GET_FILE_INFO: cdc.file_info = text.Split('\0'); break;
                 default: cdc.op_result = data.Length > 0 && data[0] == 1; break;    // 设置指令的结果
             }
         }
@@ -236,7 +237,7 @@ namespace 便携固件升级工具
             {
                 sum += b;
             }
-            upgrade_send(dev_cmd_type.OTA_CMD_SET_BIN_INFO, BitConverter.GetBytes((uint)bin.Length).Concat(BitConverter.GetBytes(sum)).ToArray());
+            upgrade_send(OTA_CMD_SET_BIN_INFO, BitConverter.GetBytes((uint)bin.Length).Concat(BitConverter.GetBytes(sum)).ToArray());
         }
 
         private void upgrade_send(dev_cmd_type cmd, byte[] payload)
@@ -250,14 +251,14 @@ namespace 便携固件升级工具
 
         private void upgrade_next()
         {
-            if (!cdc.op_result || up_cmd == dev_cmd_type.OTA_CMD_SET_REBOOT)
+            if (!cdc.op_result || up_cmd == OTA_CMD_SET_REBOOT)
             {
                 image = null;
                 message(cdc.op_result ? "升级完成" : "升级失败: " + up_cmd);
             }
-            else if (up_cmd == dev_cmd_type.OTA_CMD_SET_BIN_INFO)
+            else if (up_cmd == OTA_CMD_SET_BIN_INFO)
             {
-                upgrade_send(dev_cmd_type.OTA_CMD_SET_ERASE, new byte[0]);
+                upgrade_send(OTA_CMD_SET_ERASE, new byte[0]);
             }
             else if (up_offset < image.Length)
             {
@@ -265,15 +266,15 @@ namespace 便携固件升级工具
                 byte[] part = image.Skip(up_offset).Take(256).ToArray();
                 byte[] payload = BitConverter.GetBytes((uint)up_offset).Concat(part).ToArray();
                 up_offset += part.Length;
-                upgrade_send(dev_cmd_type.OTA_CMD_SET_SEND_DATA, payload);
+                upgrade_send(OTA_CMD_SET_SEND_DATA, payload);
             }
-            else if (up_cmd == dev_cmd_type.OTA_CMD_SET_ERASE || up_cmd == dev_cmd_type.OTA_CMD_SET_SEND_DATA)
+            else if (up_cmd == OTA_CMD_SET_ERASE || up_cmd == OTA_CMD_SET_SEND_DATA)
             {
-                upgrade_send(dev_cmd_type.OTA_CMD_SET_VERIFY_PROG, new byte[0]);
+                upgrade_send(OTA_CMD_SET_VERIFY_PROG, new byte[0]);
             }
             else
             {
-                upgrade_send(up_cmd == dev_cmd_type.OTA_CMD_SET_VERIFY_PROG ? dev_cmd_type.OTA_CMD_SET_PROG : dev_cmd_type.OTA_CMD_SET_REBOOT, new byte[0]);
+                upgrade_send(up_cmd == OTA_CMD_SET_VERIFY_PROG ? OTA_CMD_SET_PROG : OTA_CMD_SET_REBOOT, new byte[0]);
             }
         }
 

@@ -70,7 +70,7 @@ namespace Microsoft.Office.Interop.Excel
 
         public Range Cells { get { return new excel_range(this, 1, 1, 1048576, 16384); } }
 
-        // Cell1 为 "A1" 式地址或 Range；有 Cell2 时取两者之间的块
+        // "A1" 式地址；有 Cell2 时取两者之间的块
         public Range this[object Cell1, object Cell2]
         {
             get
@@ -83,11 +83,7 @@ namespace Microsoft.Office.Interop.Excel
 
         private excel_range at(object cell)
         {
-            if (cell is excel_range)
-            {
-                return (excel_range)cell;
-            }
-            string address = ((string)cell).Replace("$", "").ToUpperInvariant();
+            string address = (string)cell;
             string letters = new string(address.TakeWhile(char.IsLetter).ToArray());
             int col = letters.Aggregate(0, (n, ch) => n * 26 + ch - 'A' + 1);
             return new excel_range(this, int.Parse(address.Substring(letters.Length)), col, 1, 1);
@@ -155,6 +151,6 @@ namespace Microsoft.Office.Interop.Excel
         public Range Columns { get { return this; } }
         // 替身没有显示，列宽无处可用
         public object AutoFit() { return true; }
-        public IEnumerator GetEnumerator() { return cells().Select(c => new excel_range(sheet, c.Item1, c.Item2, 1, 1)).GetEnumerator(); }
+        public IEnumerator GetEnumerator() { return cells().GetEnumerator(); }
     }
 }
