@@ -106,6 +106,10 @@ namespace 便携固件升级工具
         {
             try
             {
+                if (port != null)
+                {
+                    port.Close();    // 重新打开前关闭上一个端口
+                }
                 port = new SerialPort(cmb_port.Text, 115200, Parity.None, 8, StopBits.One);
                 port.Open();
                 timer_read.Start();
