@@ -1,9 +1,5 @@
-using Microsoft.Office.Interop.Excel;
 using System;
-using System.Resources;
 using System.Windows.Forms;
-using static System.Windows.Forms.DataFormats;
-using static System.Windows.Forms.LinkLabel;
 
 namespace 便携固件升级工具
 {
