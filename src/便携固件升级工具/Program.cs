@@ -63,7 +63,7 @@ namespace 便携固件升级工具
         private string s_sen_state;
         private string s_alarm_state;
         private byte[] s_dev_cfg = null;
-        private byte[] s_sens_cfg = null;
+        private byte[] s_sen_cfg = null;
         /// <summary>
         /// The byte arrays are stored by reference; changing the array's contents afterwards raises
         /// no notification, only assigning a new array does.
@@ -73,14 +73,10 @@ namespace 便携固件升级工具
         public string sen_state { get { return s_sen_state; } set { s_sen_state = value; if (handler != null) { handler(dev_cmd_type.DEV_CMD_GET_SEN_STATE); }; } }
         public string alarm_state { get { return s_alarm_state; } set { s_alarm_state  = value; if (handler != null) { handler(dev_cmd_type.DEV_CMD_GET_ALARM_STATE); }; } }
         public byte[] dev_cfg { get { return s_dev_cfg; } set { s_dev_cfg = value; if (handler != null) { handler(dev_cmd_type.DEV_CMD_GET_CFG_ALL); }; } }
-        /// <summary>
-        /// The getter and setter use s_sens_cfg, so the property name and field name differ by
-        /// design and must stay paired.
-        /// </summary>
-        public byte[] sen_cfg { get { return s_sens_cfg; } set { s_sens_cfg = value; if (handler != null) { handler(dev_cmd_type.SEN_CMD_GET_CFG_ALL); }; } }
+        public byte[] sen_cfg { get { return s_sen_cfg; } set { s_sen_cfg = value; if (handler != null) { handler(dev_cmd_type.SEN_CMD_GET_CFG_ALL); }; } }
         // ---------------------------------------------- 历史记录相关 ----------------------------------------------
         private uint[] s_his_cnt = null;
-        private byte[] s_hist_item = null;
+        private byte[] s_his_item = null;
         /// <summary>
         /// Starts null until the first count reply arrives; readers must handle null before
         /// indexing.
@@ -90,7 +86,7 @@ namespace 便携固件升级工具
         /// One record buffer serves all four history kinds, so a single set raises all four history
         /// commands in this order, and each listener must check whether the data is its own kind.
         /// </summary>
-        public byte[] his_item { get { return s_hist_item; } set { s_hist_item = value; if (handler != null) { handler(dev_cmd_type.HIS_CMD_GET_ALARM_ITEM); handler(dev_cmd_type.HIS_CMD_GET_ERROR_ITEM); handler(dev_cmd_type.HIS_CMD_GET_CAL_ITEM); handler(dev_cmd_type.HIS_CMD_GET_RUN_ITEM); }; } }
+        public byte[] his_item { get { return s_his_item; } set { s_his_item = value; if (handler != null) { handler(dev_cmd_type.HIS_CMD_GET_ALARM_ITEM); handler(dev_cmd_type.HIS_CMD_GET_ERROR_ITEM); handler(dev_cmd_type.HIS_CMD_GET_CAL_ITEM); handler(dev_cmd_type.HIS_CMD_GET_RUN_ITEM); }; } }
         
         // ---------------------------------------------- 文件系统相关 ----------------------------------------------
         private string[] s_file_list = null;
