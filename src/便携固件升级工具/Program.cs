@@ -215,7 +215,7 @@ namespace 便携固件升级工具
         GAS_TYPE_USER4,              /**< USER4. */
         GAS_TYPE_USER5,              /**< USER5. */
         /// <summary>
-        /// Count marker; codes from USER5 upward are not gas types.
+        /// Count marker rather than a gas type; valid types are below it.
         /// </summary>
         GAS_TYPE_MAX
     }
